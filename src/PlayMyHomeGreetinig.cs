@@ -8,11 +8,6 @@ using UnityEngine;
 using FriendGreet;
 using Jalnetro.Characters;
 using Jalnetro.Resources;
-using Jalnetro.Managers;
-using Jalnetro.Configs;
-using Jalnetro.Common;
-using Jalnetro.Events;
-using Jalnetro.Utils;
 using QFrame;
 
 /// <summary>
@@ -488,9 +483,9 @@ public class PlayMyHomeGreetinig : MonoBehaviour
                         _greetingEffectAnim.playAutomatically = false;
 
                         // The new effect stays hidden until the replay shows it. Cameras inside
-                        // the prefab are removed so they cannot render over the scene.
+                        // the prefab, inactive ones too, are removed so they cannot render over the scene.
                         HideAndStopGreetingEffect();
-                        var cams = _greetingEffectGo.GetComponentsInChildren<Camera>();
+                        var cams = _greetingEffectGo.GetComponentsInChildren<Camera>(true);
                         if (cams != null && cams.Length > 0)
                         {
                             for (var i = 0; i < cams.Length; i++)

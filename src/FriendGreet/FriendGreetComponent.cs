@@ -484,6 +484,9 @@ namespace FriendGreet
         /// </summary>
         private void ShowNoGreetView()
         {
+            // Ends the deferred breath of PlayGreetFinish, which would cut the no-message clip short.
+            StopAllCoroutines();
+
             _friendGreetView.SetBgGreetCountActive(false);
             _friendGreetView.SetNoMoreGreetActive(true);
 
@@ -550,6 +553,7 @@ namespace FriendGreet
 
             --_greetCount;
 
+            _friendGreetView.UpdateGreetCount(_greetCount);
             _friendGreetView.SetBgGreetCountActive(_greetCount > 0);
 
             UnityGreetPlayFinish(id);
@@ -654,8 +658,8 @@ namespace FriendGreet
                     HideAndStopGreetingEffect();
 
                     // Cameras inside the effect prefab are removed so only the scene's own cameras
-                    // render.
-                    Camera[] effectCameraArr = _greetingEffectGo.GetComponentsInChildren<Camera>();
+                    // render; the effect is hidden by now, so inactive ones are searched too.
+                    Camera[] effectCameraArr = _greetingEffectGo.GetComponentsInChildren<Camera>(true);
 
                     if (effectCameraArr != null && effectCameraArr.Length > 0)
                     {

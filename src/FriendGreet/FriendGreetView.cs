@@ -59,10 +59,12 @@ namespace FriendGreet
 
         public void UpdateGreetCount(int greetCount)
         {
+            _txtGreetCount.text = greetCount.ToString();
         }
 
         public void SetBgGreetCountActive(bool isActive)
         {
+            _BgGreetCountGo.SetActive(isActive);
         }
     }
 }
