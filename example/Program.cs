@@ -38,7 +38,7 @@ public static class Program
             {
                 Run(line);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            catch (Exception e)
             {
                 Console.WriteLine("bad command: " + e.Message);
             }
