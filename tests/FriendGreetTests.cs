@@ -52,7 +52,7 @@ public class FriendGreetTests
         Assert.True(Scene.Plays(character, "breath"));
         Assert.False(Scene.Find(Root + "/hello_prop(Clone)").activeSelf);
 
-        Scene.Tap(0, 100);
+        Program.Run("tap 0 100");
         Assert.Equal(1, Scene.Count("_unityGreetPlayFinish(g1)"));
         Assert.Equal("2", CountText);
         Assert.Equal(1, Scene.Count("_unityGreetPlayNext(g2)"));
@@ -62,18 +62,18 @@ public class FriendGreetTests
     public void TappingSkipsToTheNextGreetAndPastTheLastShowsNoMoreGreets()
     {
         GameObject character = Enter();
-        Scene.Tap(300, 100);
+        Program.Run("tap 300 100");
         Assert.Equal(2, HomeNative.received.Count);
 
-        Scene.Tap(0, 100);
+        Program.Run("tap 0 100");
         Player.Frames(8);
         Assert.Equal(1, Scene.Count("_unityGreetPlayFinish(g1)"));
         Assert.True(Scene.Plays(character, "wave_body_0"));
         Assert.Null(Scene.Find(Root + "/hello_prop(Clone)"));
 
-        Scene.Tap(0, 100);
+        Program.Run("tap 0 100");
         Player.Frames(8);
-        Scene.Tap(0, 100);
+        Program.Run("tap 0 100");
         Player.Frames(2);
         Assert.Equal("_unityGreetPlayNext()", HomeNative.received[^1]);
         Assert.True(Scene.Find("FriendGreet/FriendGreetView/NoGreetView").activeSelf);
@@ -82,7 +82,7 @@ public class FriendGreetTests
         Player.Frames(35);
         Assert.True(Scene.Plays(character, "breath"));
 
-        Scene.Tap(0, 100);
+        Program.Run("tap 0 100");
         Assert.Equal(2, Scene.Count("_unityGreetPlayNext()"));
     }
 
@@ -120,7 +120,7 @@ public class FriendGreetTests
 
         for (int i = 0; i < 3; i++)
         {
-            Scene.Tap(0, 100);
+            Program.Run("tap 0 100");
             Player.Frames(8);
         }
         Player.Frames(35);

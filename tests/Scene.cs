@@ -50,11 +50,4 @@ internal static class Scene
     public static Salsa3D Salsa(GameObject character) => character.GetComponent<Salsa3D>();
 
     public static int Count(string message) => HomeNative.received.Count(m => m == message);
-
-    public static void Tap(float x, float y)
-    {
-        Player.Press(x, y);
-        Player.Release(x, y);
-        Player.Frame();
-    }
 }
