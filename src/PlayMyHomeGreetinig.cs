@@ -71,7 +71,7 @@ public class PlayMyHomeGreetinig : MonoBehaviour
         friendGreetJsonStr = HomeNative._unityGetFriendGreetJson();
         Debug.LogFormat("PlayMyHomeGreetinig::InitData friendGreetJsonStr => {0}", friendGreetJsonStr);
 
-        if (string.IsNullOrEmpty(friendGreetJsonStr) || _friendGreetItemLst == null)
+        if (string.IsNullOrEmpty(friendGreetJsonStr))
         {
             Debug.LogErrorFormat("PlayMyHomeGreetinig::InitData greetJsonStr is null");
             _friendGreetItemLst = new List<FriendGreet.FriendGreetItem>();
@@ -583,7 +583,7 @@ public class PlayMyHomeGreetinig : MonoBehaviour
     private string UnityGetFriendGreetJson()
     {
         Debug.LogFormat("PlayMyHomeGreetinig::UnityGetFriendGreetJson");
-        return HomeNative._unityGetFriendJsonPath();
+        return HomeNative._unityGetFriendGreetJson();
     }
 
     /// <summary>

@@ -87,6 +87,23 @@ public class FriendGreetTests
     }
 
     [Fact]
+    public void TappingOnWhileAGreetStillLoadsPlaysNothingOfIt()
+    {
+        GameObject character = Enter();
+        Program.Run("tap 0 100");
+        Player.Frame();
+        Program.Run("tap 0 100");
+        Player.Frame();
+        Assert.False(Scene.Plays(character, "wave_body_0"));
+        Assert.False(Scene.Salsa(character).isPlaying);
+
+        Program.Run("tap 0 100");
+        Player.Frames(3);
+        Assert.True(Scene.Plays(character, "no_message"));
+        Assert.False(Scene.Salsa(character).isPlaying);
+    }
+
+    [Fact]
     public void ATapCountsOnlyWhenReleasedWithinFivePixels()
     {
         Enter();

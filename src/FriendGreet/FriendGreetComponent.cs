@@ -56,6 +56,8 @@ namespace FriendGreet
         private Animation _greetingEffectAnim;
         //characther anim path
         private string _curCharacterAnimPath;
+        //raised when a greet starts or the greets end; loads begun before that drop their result
+        private int _greetLoadId;
 
 
         /// <summary>
@@ -270,6 +272,7 @@ namespace FriendGreet
             Debug.LogFormat("FriendGreetComponent::LoadAndPlayGreet animPath => {0} | audioPath => {1}", animPath, audioPath);
 
             _curCharacterAnimPath = animPath;
+            ++_greetLoadId;
 
             LoadAndPlayGreetingEffect(
                 () =>
@@ -294,9 +297,15 @@ namespace FriendGreet
 			// The full path serves as the bundle name; the asset inside is looked up by its file
 			// name.
 			string assetName = QFrame.Path.GetFileName(abName, true);
+            int loadId = _greetLoadId;
 
             MonoSingleton<QFrame.ResourceManager>.instance.LoadAssetAsync<GameObject>(abName, assetName, (asset) =>
             {
+                if (loadId != _greetLoadId)
+                {
+                    return;
+                }
+
                 if (asset != null)
                 {
                     Jalnetro.Resources.Scenario animation = asset.GetComponent<Scenario>();
@@ -484,8 +493,10 @@ namespace FriendGreet
         /// </summary>
         private void ShowNoGreetView()
         {
-            // Ends the deferred breath of PlayGreetFinish, which would cut the no-message clip short.
+            // Ends the deferred breath of PlayGreetFinish, which would cut the no-message clip short,
+            // and the greet loads still under way.
             StopAllCoroutines();
+            ++_greetLoadId;
 
             _friendGreetView.SetBgGreetCountActive(false);
             _friendGreetView.SetNoMoreGreetActive(true);
@@ -575,7 +586,13 @@ namespace FriendGreet
         /// </summary>
         private IEnumerator ReplayGreeting(string animPath, string audioPath = "", Action<AudioClip> handleCallBack = null)
         {
+            int loadId = _greetLoadId;
             yield return null;
+
+            if (loadId != _greetLoadId)
+            {
+                yield break;
+            }
 
             //load anim
             LoadGreetAnim(animPath, (ret) =>
@@ -589,6 +606,11 @@ namespace FriendGreet
                     //load audio
                     LoadGreetAudio(audioPath, (audioClip) =>
                     {
+                        if (loadId != _greetLoadId)
+                        {
+                            return;
+                        }
+
                         audioClip.name = "greeting";
 
                         _salsa3D.SetAudioClip(audioClip);
