@@ -88,9 +88,7 @@ namespace FriendGreet
         /// </summary>
         private void Start()
         {
-            string friendJsonPath = string.Empty;
-
-            friendJsonPath = UnityGetFriendJsonPath();
+            string friendJsonPath = UnityGetFriendJsonPath();
 
             Debug.LogFormat("FriendGreetComponent::Start friendJsonPath => {0}", friendJsonPath);
 
@@ -105,9 +103,7 @@ namespace FriendGreet
         private void InitData()
         {
             _curGreetIndex = 0;
-            string friendGreetJsonStr = string.Empty;
-
-            friendGreetJsonStr = UnityGetFriendGreetJson();
+            string friendGreetJsonStr = UnityGetFriendGreetJson();
 
             Debug.LogFormat("FriendGreetComponent::InitData friendGreetJsonStr => {0}", friendGreetJsonStr);
 
@@ -129,7 +125,7 @@ namespace FriendGreet
 
             if (friendGreetConfig == null)
             {
-                Debug.LogErrorFormat("FriendGreetComponent::InitData friendGreetC\u001Bonfig is null");
+                Debug.LogErrorFormat("FriendGreetComponent::InitData friendGreetConfig is null");
                 return;
             }
 
@@ -175,11 +171,11 @@ namespace FriendGreet
 
             if (Input.GetMouseButtonUp(0))
             {
-                float diff1 = Vector3.Distance(Input.mousePosition, _orgPos);
+                float dragDistance = Vector3.Distance(Input.mousePosition, _orgPos);
 
                 // E.g. press at (100, 200), release at (103, 204): distance 5, not above 5, so it
                 // still counts as a tap.
-                if (diff1 > 5f)
+                if (dragDistance > 5f)
                 {
                     return;
                 }
@@ -292,14 +288,13 @@ namespace FriendGreet
                 Debug.LogError("FriendGreetComponent::LoadGreetAnim param is error");
                 return;
             }
-				
-			string abName = animPath;
-			// The full path serves as the bundle name; the asset inside is looked up by its file
-			// name.
-			string assetName = QFrame.Path.GetFileName(abName, true);
+
+            // The full path serves as the bundle name; the asset inside is looked up by its file
+            // name.
+            string assetName = QFrame.Path.GetFileName(animPath, true);
             int loadId = _greetLoadId;
 
-            MonoSingleton<QFrame.ResourceManager>.instance.LoadAssetAsync<GameObject>(abName, assetName, (asset) =>
+            MonoSingleton<QFrame.ResourceManager>.instance.LoadAssetAsync<GameObject>(animPath, assetName, (asset) =>
             {
                 if (loadId != _greetLoadId)
                 {
@@ -308,11 +303,11 @@ namespace FriendGreet
 
                 if (asset != null)
                 {
-                    Jalnetro.Resources.Scenario animation = asset.GetComponent<Scenario>();
+                    Scenario scenario = asset.GetComponent<Scenario>();
 
-                    if (animation == null)
+                    if (scenario == null)
                     {
-                        Debug.LogErrorFormat("bundle  the script PlayGreeting is null  => {0}", abName);
+                        Debug.LogErrorFormat("bundle  the script PlayGreeting is null  => {0}", animPath);
                         if (handleLoadAnimFinish != null)
                         {
                             handleLoadAnimFinish(false);
@@ -323,16 +318,16 @@ namespace FriendGreet
                     // Selects this character's clips in the Scenario; the index must be within the
                     // animations array.
                     int characterIndex = _friendCharacter.index;
-                    AnimationClip bodyClip = animation.animations[characterIndex].bodyClip;
-                    AnimationClip[] eyeClipArray = animation.animations[characterIndex].eyeAnimations;
-                    var animationEvent = _friendCharacter.animationPlayer.gameObject.GetOrAddComponent<QAnimation>();
-                    if (animationEvent != null)
+                    AnimationClip bodyClip = scenario.animations[characterIndex].bodyClip;
+                    AnimationClip[] eyeClipArray = scenario.animations[characterIndex].eyeAnimations;
+                    var qAnimation = _friendCharacter.animationPlayer.gameObject.GetOrAddComponent<QAnimation>();
+                    if (qAnimation != null)
                     {
                         // Assignment rather than +=, so only this handler runs; PlayGreetFinish
                         // clears it, so each load binds it again. The body clip reaching its end
                         // then counts the greet as viewed.
-                        animationEvent.OnAnimationEnd = OnCharacterAnimationEnd;
-                        animationEvent.SetAnimEvent(bodyClip);
+                        qAnimation.OnAnimationEnd = OnCharacterAnimationEnd;
+                        qAnimation.SetAnimEvent(bodyClip);
                     }
                     _friendCharacter.animationPlayer.PlayBodyAnimation(bodyClip);
                     _friendCharacter.animationPlayer.PlayEyeAnimation(eyeClipArray);
@@ -347,7 +342,7 @@ namespace FriendGreet
                     {
                         handleLoadAnimFinish(false);
                     }
-                    Debug.LogErrorFormat("PlayGreeting load bundle is error  => {0}", abName);
+                    Debug.LogErrorFormat("PlayGreeting load bundle is error  => {0}", animPath);
                 }
             });
         }
@@ -651,18 +646,18 @@ namespace FriendGreet
                 // Cuts as many trailing characters as the sex name has and appends "prop": with a
                 // 4-character name, a 20-character path keeps its first 16 and ends up 20 long
                 // again.
-                var animPath = _curCharacterAnimPath.Substring(0, _curCharacterAnimPath.Length - _friendCharacter.CharacterSex.ToString().Length) + "prop";
+                var effectPath = _curCharacterAnimPath.Substring(0, _curCharacterAnimPath.Length - _friendCharacter.CharacterSex.ToString().Length) + "prop";
 
                 // Without this bundle the greet still plays, only without an effect.
-                if (Utils.FileUtility.Exists(animPath))
+                if (Utils.FileUtility.Exists(effectPath))
                 {
-                    var assetName = QFrame.Path.GetFileName(animPath, true);
+                    var assetName = QFrame.Path.GetFileName(effectPath, true);
 
-                    var effectAB = MonoSingleton<QFrame.ResourceManager>.instance.LoadAsset<GameObject>(animPath, assetName);
+                    var effectPrefab = MonoSingleton<QFrame.ResourceManager>.instance.LoadAsset<GameObject>(effectPath, assetName);
 
-                    if (effectAB == null)
+                    if (effectPrefab == null)
                     {
-                        Debug.LogErrorFormat("LoadAndPlayGreetingEffect load error abName => {0}", animPath);
+                        Debug.LogErrorFormat("LoadAndPlayGreetingEffect load error abName => {0}", effectPath);
                         if (handleLoadEffectFinish != null)
                         {
                             handleLoadEffectFinish();
@@ -670,7 +665,7 @@ namespace FriendGreet
                         return;
                     }
 
-                    _greetingEffectGo = GameObject.Instantiate<GameObject>(effectAB, _characterRootTf);
+                    _greetingEffectGo = GameObject.Instantiate<GameObject>(effectPrefab, _characterRootTf);
                     _greetingEffectGo.transform.localPosition = Vector3.zero;
                     _greetingEffectGo.transform.localScale = Vector3.one;
 
@@ -702,7 +697,7 @@ namespace FriendGreet
                 }
                 else
                 {
-                    Debug.LogErrorFormat("LoadAndPlayGreetingEffect file not exit => {0}", animPath);
+                    Debug.LogErrorFormat("LoadAndPlayGreetingEffect file not exit => {0}", effectPath);
                     if (handleLoadEffectFinish != null)
                     {
                         handleLoadEffectFinish();
