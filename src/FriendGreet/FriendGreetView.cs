@@ -6,7 +6,7 @@ namespace FriendGreet
 {
     public class FriendGreetView : MonoBehaviour
     {
-        private GameObject _BgGreetCountGo;
+        private GameObject _bgGreetCountGo;
         private Text _txtGreetCount;
         private Button _btnClose;
         private GameObject _noMoreGreetGo;
@@ -18,7 +18,7 @@ namespace FriendGreet
         /// </summary>
         private void Awake()
         {
-            _BgGreetCountGo = transform.FindComponent<Transform>("TopView/Border").gameObject;
+            _bgGreetCountGo = transform.FindComponent<Transform>("TopView/Border").gameObject;
             _txtGreetCount = transform.FindComponent<Text>("TopView/Border/TxtGreetCount");
             _btnClose = transform.FindComponent<Button>("TopView/BtnClose");
             _noMoreGreetGo = transform.FindComponent<Transform>("NoGreetView").gameObject;
@@ -64,7 +64,7 @@ namespace FriendGreet
 
         public void SetBgGreetCountActive(bool isActive)
         {
-            _BgGreetCountGo.SetActive(isActive);
+            _bgGreetCountGo.SetActive(isActive);
         }
     }
 }
