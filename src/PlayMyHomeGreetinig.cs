@@ -16,10 +16,10 @@ using QFrame;
 /// </summary>
 public class PlayMyHomeGreetinig : MonoBehaviour
 {
-    private FriendGreet.FriendGreetView _friendGreetView;
+    private FriendGreetView _friendGreetView;
     public Transform _characterRootTf;
 
-    public Jalnetro.Characters.Character _friendCharacter;
+    public Character _friendCharacter;
 
     public MicroPhoneManager _microPhoneManager;
 
@@ -66,15 +66,13 @@ public class PlayMyHomeGreetinig : MonoBehaviour
     public void InitData()
     {
 
-        string friendGreetJsonStr = string.Empty;
-
-        friendGreetJsonStr = HomeNative._unityGetFriendGreetJson();
+        string friendGreetJsonStr = HomeNative._unityGetFriendGreetJson();
         Debug.LogFormat("PlayMyHomeGreetinig::InitData friendGreetJsonStr => {0}", friendGreetJsonStr);
 
         if (string.IsNullOrEmpty(friendGreetJsonStr))
         {
             Debug.LogErrorFormat("PlayMyHomeGreetinig::InitData greetJsonStr is null");
-            _friendGreetItemLst = new List<FriendGreet.FriendGreetItem>();
+            _friendGreetItemLst = new List<FriendGreetItem>();
         }
         else
         {
@@ -200,10 +198,9 @@ public class PlayMyHomeGreetinig : MonoBehaviour
             return;
         }
 
-        string abName = animPath;
-        var assetName = QFrame.Path.GetFileName(abName, true);
+        var assetName = QFrame.Path.GetFileName(animPath, true);
 
-        MonoSingleton<ResourceManager>.instance.LoadAssetAsync<GameObject>(abName, assetName,
+        MonoSingleton<ResourceManager>.instance.LoadAssetAsync<GameObject>(animPath, assetName,
             (asset) =>
             {
                 if (asset != null)
@@ -212,7 +209,7 @@ public class PlayMyHomeGreetinig : MonoBehaviour
 
                     if (scenario == null)
                     {
-                        Debug.LogErrorFormat("bundle  the script PlayGreeting is null  => {0}", abName);
+                        Debug.LogErrorFormat("bundle  the script PlayGreeting is null  => {0}", animPath);
                         // The callback reports false when the prefab has no Scenario, so the
                         // caller skips stopping, audio and effect.
                         handleLoadAnimFinish?.Invoke(false);
@@ -245,7 +242,7 @@ public class PlayMyHomeGreetinig : MonoBehaviour
                 else
                 {
                     handleLoadAnimFinish?.Invoke(false);
-                    Debug.LogErrorFormat("PlayGreeting load bundle is error  => {0}", abName);
+                    Debug.LogErrorFormat("PlayGreeting load bundle is error  => {0}", animPath);
                 }
             });
     }
@@ -312,11 +309,11 @@ public class PlayMyHomeGreetinig : MonoBehaviour
     /// added to the same object as its animation player, and sync starts disabled until a clip is
     /// playing.
     /// </summary>
-    public void SetFriendCharacter(Jalnetro.Characters.Character _character)
+    public void SetFriendCharacter(Character character)
     {
         if (_friendCharacter == null)
         {
-            _friendCharacter = _character;
+            _friendCharacter = character;
             if (_salsa3D == null)
             {
                 _salsa3D = _friendCharacter.animationPlayer.gameObject.GetOrAddComponent<Salsa3D>();
